@@ -67,6 +67,7 @@ namespace ZalriDor.MorphInstallClass
                 process.WaitForExit();
 
                 int exitCode = process.ExitCode;
+                process.Close();
                 if ((1 != exitCode) && (exitCode != 0))
                 {
                     MessageBox.Show("Error: "+exitCode, "Driver Installation Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -88,6 +89,7 @@ namespace ZalriDor.MorphInstallClass
                                 usageCnt++;
                             }
                             installInfo.SetValue("AudioDriverRefCnt", usageCnt);
+                            installInfo.Close();
                         }
                     }
                 }
@@ -119,11 +121,19 @@ namespace ZalriDor.MorphInstallClass
 
                 if (bRunApp)
                 {
-                    Process.Start(System.IO.Path.Combine(targetDir, _appFile));
+                    using (Process.Start(System.IO.Path.Combine(targetDir, _appFile)))
+                    {
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new InstallException(ex.Message, ex);
+            }
+            finally
+            {
+                Debug.Listeners.Remove(listener);
+                listener.Dispose();
             }
         }
 
@@ -141,8 +151,10 @@ namespace ZalriDor.MorphInstallClass
                     if (root != null)
                     {
                         RegistryKey key = root.OpenSubKey(UC);
+                        root.Close();
                         if (key != null)
                         {
+                            key.Close();
                             bSharing = true;
                             break;
                         }

@@ -1,6 +1,7 @@
 namespace ZalriDor.MorphInstallClass
 {
     using System;
+    using System.Configuration.Install;
     using System.Diagnostics;
     using System.IO;
     using System.Reflection;
@@ -63,6 +64,8 @@ namespace ZalriDor.MorphInstallClass
             timer.Start();
             Assert.Equal(2, Install(dir));
             timer.Dispose();
+            File.Delete(driver);
+            Assert.Throws<InstallException>(() => Install(dir));
             Directory.Delete(dir, true);
             Assert.Equal("Driver Installation Error", caption);
             Assert.Equal("Error: 3", text);
