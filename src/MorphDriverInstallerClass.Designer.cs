@@ -53,10 +53,10 @@ namespace ZalriDor.MorphInstallClass
                     targetDir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
 
-                string drivePath = System.IO.Path.Combine(targetDir, "Drivers");
-                    drivePath = System.IO.Path.Combine(drivePath, "SBDriverInstaller.exe");
+                string driverPath = System.IO.Path.Combine(targetDir, "Drivers");
+                    driverPath = System.IO.Path.Combine(driverPath, "SBDriverInstaller.exe");
 
-                ProcessStartInfo info = new ProcessStartInfo(drivePath);
+                ProcessStartInfo info = new ProcessStartInfo(driverPath);
                 info.UseShellExecute = true;
                 info.WindowStyle = ProcessWindowStyle.Hidden;
                 info.CreateNoWindow = true;
@@ -145,12 +145,12 @@ namespace ZalriDor.MorphInstallClass
             RegistryKey hklm = Registry.LocalMachine;
             if (hklm != null)
             {
-                foreach (string UC in newUpgradeCodes)
+                foreach (string upgradeCode in newUpgradeCodes)
                 {
                     RegistryKey root = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UpgradeCodes", true);
                     if (root != null)
                     {
-                        RegistryKey key = root.OpenSubKey(UC);
+                        RegistryKey key = root.OpenSubKey(upgradeCode);
                         root.Close();
                         if (key != null)
                         {
